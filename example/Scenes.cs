@@ -96,8 +96,9 @@ public static class Scenes
         Make<SpriteRenderer>("Icon", item.transform);
 
         var cup = Make<DoctorGameCup>("Cup", null, 24, -2);
-        cup.gameObject.AddComponent<Collider2D>().size = new Vector2(2, 2);
-        cup.GetComponent<Collider2D>().isTrigger = true;
+        var cupTrigger = cup.gameObject.AddComponent<Collider2D>();
+        cupTrigger.size = new Vector2(2, 2);
+        cupTrigger.isTrigger = true;
         cup.dropPoint = Make("DropPoint", cup.transform, 0, 0.5f).transform;
         cup.sound_Ice = Clip("sound_Ice");
 

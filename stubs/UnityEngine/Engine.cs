@@ -25,7 +25,7 @@ namespace UnityEngine
             public float resumeAt;
         }
 
-        internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
+        internal static void StartCoroutine(IEnumerator body)
         {
             var routine = new Routine { body = body };
             routines.Add(routine);

@@ -199,7 +199,7 @@ namespace UnityEngine
     {
         internal bool awoken, started;
 
-        public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(routine);
 
         /// <summary>
         /// Calls the message by name on the behaviour's type or the nearest base type declaring it,
