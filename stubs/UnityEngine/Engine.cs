@@ -48,8 +48,7 @@ namespace UnityEngine
         {
             frame++;
             Time.time = frame / (float)StepsPerSecond;
-            var behaviours = GameObject.scene.Where(go => go.activeInHierarchy)
-                .SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
+            var behaviours = Object.FindObjectsOfType(typeof(MonoBehaviour)).Cast<MonoBehaviour>().ToList();
             foreach (var behaviour in behaviours)
                 if (!behaviour.started && behaviour.gameObject.activeInHierarchy)
                 {
@@ -77,8 +76,7 @@ namespace UnityEngine
         /// </summary>
         private static void SendTriggers()
         {
-            var colliders = GameObject.scene.Where(go => go.activeInHierarchy)
-                .SelectMany(go => go.components.OfType<Collider2D>()).ToList();
+            var colliders = Object.FindObjectsOfType(typeof(Collider2D)).Cast<Collider2D>().ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             foreach (var trigger in colliders.Where(c => c.isTrigger))
                 foreach (var other in colliders)
