@@ -250,15 +250,19 @@ namespace DoctorGame
 
             Debug.Log(string.Format("一共{0}", totalCount));
             float curCount = 0;
+            var leftList = new List<ItemData>(chosenItemList);
             foreach (var item in cureList)
             {
                 var itemD = MonoSingleton<DoctorGameManager>.instance.ItemDataList.Find(p => p.itemId == item.objectId);
                 // A disease of type 0 matches by item type, so any item of the needed type counts;
                 // other types need the exact item id.
-                float sameCount = ((int)diseaseData.diseaseType == 0) ? chosenItemList.FindAll(p => p.itemType == itemD.itemType).Count
-                                    : chosenItemList.FindAll(p => p.itemId == item.objectId).Count;
-                // Each cure entry counts at most its required amount, so extra picks earn nothing.
+                float sameCount = ((int)diseaseData.diseaseType == 0) ? leftList.FindAll(p => p.itemType == itemD.itemType).Count
+                                    : leftList.FindAll(p => p.itemId == item.objectId).Count;
+                // Each cure entry counts at most its required amount, so extra picks earn nothing,
+                // and the items it counts are not counted again by a later entry.
                 float thisCount = item.count < sameCount ? item.count : sameCount;
+                for (int i = 0; i < thisCount; i++)
+                    leftList.Remove(leftList.Find(p => ((int)diseaseData.diseaseType == 0) ? p.itemType == itemD.itemType : p.itemId == item.objectId));
 
                 curCount += thisCount;
             }

@@ -61,13 +61,15 @@ namespace DoctorGame
         public List<DiseaseData> DiseaseDataList = new List<DiseaseData>();
         public List<ItemData> ItemDataList = new List<ItemData>();
 
-        private string patientJsonPath = Application.streamingAssetsPath + "/TableConfig/PatientData.json";
-        private string diseaseJsonPath = Application.streamingAssetsPath + "/TableConfig/DiseaseData.json";
-        private string itemJsonPath = Application.streamingAssetsPath + "/TableConfig/ItemData.json";
+        private string patientJsonPath;
+        private string diseaseJsonPath;
+        private string itemJsonPath;
 
         void Awake()
         {
-
+            patientJsonPath = Application.streamingAssetsPath + "/TableConfig/PatientData.json";
+            diseaseJsonPath = Application.streamingAssetsPath + "/TableConfig/DiseaseData.json";
+            itemJsonPath = Application.streamingAssetsPath + "/TableConfig/ItemData.json";
         }
 
         void Start()
@@ -130,9 +132,10 @@ namespace DoctorGame
             {
                 return;
             }
-            // This is cleared before PatientLeave starts, so the PatientCome call at its end
-            // returns instead of bringing another patient.
+            // These are cleared before PatientLeave starts, so a second close is refused and the
+            // PatientCome call at its end returns instead of bringing another patient.
             isHospitalOpen = false;
+            isReadyToMeet = false;
             StartCoroutine(DoorMove(OpenOrClose.Close));
             StartCoroutine(PatientLeave());
         }

@@ -61,7 +61,7 @@ namespace GmaeMain
         /// Only the first name in songNames is loaded, so the Song02 and Song03 lists stay as set
         /// in the Inspector.
         /// </summary>
-        string songJsonPath = Application.streamingAssetsPath + "/TableConfig/";
+        string songJsonPath;
 
         private AudioSource _bgmSource;
         private Transform createPoint;
@@ -69,6 +69,7 @@ namespace GmaeMain
 
         private void Awake()
         {
+            songJsonPath = Application.streamingAssetsPath + "/TableConfig/";
             _bgmSource = GetComponent<AudioSource>();
             createPoint = transform.Find("CreatePoint");
             rhythmDatas_Song01.Clear();
@@ -154,7 +155,7 @@ namespace GmaeMain
         {
             if (_bgmSource == null)
                 return;
-            if (bgmList == null || bgmList.Count <= 0)
+            if (index != -1 && (bgmList == null || bgmList.Count <= 0))
                 return;
             // -1 selects defaultBgm; any other out-of-range index leaves the current music
             // playing.

@@ -174,7 +174,13 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>
+        /// Refused, as the engine refuses it, inside a behaviour's constructor or field initializers.
+        /// </summary>
+        public static string streamingAssetsPath => new System.Diagnostics.StackTrace().GetFrames()
+            .Any(f => f.GetMethod() is System.Reflection.ConstructorInfo c && typeof(MonoBehaviour).IsAssignableFrom(c.DeclaringType))
+            ? throw new InvalidOperationException("get_streamingAssetsPath is not allowed to be called from a MonoBehaviour constructor")
+            : Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static void Quit() => Engine.Quit();
     }
