@@ -256,13 +256,14 @@ namespace DoctorGame
                 var itemD = MonoSingleton<DoctorGameManager>.instance.ItemDataList.Find(p => p.itemId == item.objectId);
                 // A disease of type 0 matches by item type, so any item of the needed type counts;
                 // other types need the exact item id.
-                float sameCount = ((int)diseaseData.diseaseType == 0) ? leftList.FindAll(p => p.itemType == itemD.itemType).Count
-                                    : leftList.FindAll(p => p.itemId == item.objectId).Count;
+                var sameItems = ((int)diseaseData.diseaseType == 0) ? leftList.FindAll(p => p.itemType == itemD.itemType)
+                                    : leftList.FindAll(p => p.itemId == item.objectId);
+                float sameCount = sameItems.Count;
                 // Each cure entry counts at most its required amount, so extra picks earn nothing,
                 // and the items it counts are not counted again by a later entry.
                 float thisCount = item.count < sameCount ? item.count : sameCount;
                 for (int i = 0; i < thisCount; i++)
-                    leftList.Remove(leftList.Find(p => ((int)diseaseData.diseaseType == 0) ? p.itemType == itemD.itemType : p.itemId == item.objectId));
+                    leftList.Remove(sameItems[i]);
 
                 curCount += thisCount;
             }
