@@ -1,4 +1,5 @@
 using Common;
+using JalroFen.Frame;
 using JalroFen.Tools;
 using System.Collections;
 using System.Collections.Generic;
@@ -256,7 +257,7 @@ namespace DoctorGame
                 var itemD = MonoSingleton<DoctorGameManager>.instance.ItemDataList.Find(p => p.itemId == item.objectId);
                 // A disease of type 0 matches by item type, so any item of the needed type counts;
                 // other types need the exact item id.
-                var sameItems = ((int)diseaseData.diseaseType == 0) ? leftList.FindAll(p => p.itemType == itemD.itemType)
+                var sameItems = (diseaseData.diseaseType == DiseaseType.ByItemType) ? leftList.FindAll(p => p.itemType == itemD.itemType)
                                     : leftList.FindAll(p => p.itemId == item.objectId);
                 float sameCount = sameItems.Count;
                 // Each cure entry counts at most its required amount, so extra picks earn nothing,
