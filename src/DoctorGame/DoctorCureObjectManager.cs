@@ -81,7 +81,7 @@ namespace DoctorGame
 
         IEnumerator CreateItems()
         {
-            var cureObjList = MonoSingleton<DoctorGameManager>.instance.currentDisease.cureObjects;
+            var cureObjList = DoctorGameManager.instance.currentDisease.cureObjects;
             int createdCount = 0;
             foreach (var item in cureObjList)
             {
@@ -91,8 +91,8 @@ namespace DoctorGame
                 {
                     // Assumes every objectId exists in ItemDataList; a missing id gives null and
                     // the next line fails.
-                    var itemD = MonoSingleton<DoctorGameManager>.instance.ItemDataList.Find(p => p.itemId == item.objectId);
-                    var itemObj = MonoSingleton<GameObjectPool>.instance.CreateObject(ItemPrefab.name, ItemPrefab,
+                    var itemD = DoctorGameManager.instance.ItemDataList.Find(p => p.itemId == item.objectId);
+                    var itemObj = GameObjectPool.instance.CreateObject(ItemPrefab.name, ItemPrefab,
                         (Vector2)CreatePoint.position, CreatePoint.rotation);
                     itemObj.GetComponent<CureItem>().ItemData = itemD;
                     itemObj.transform.Find("Icon").GetComponent<SpriteRenderer>().sprite = itemD.icon;
@@ -109,11 +109,11 @@ namespace DoctorGame
             // If the required items already number poolCount or more, no random filler is added.
             while (createdCount < poolCount)
             {
-                int ranIndex = Random.Range(0, MonoSingleton<DoctorGameManager>.instance.ItemDataList.Count);
+                int ranIndex = Random.Range(0, DoctorGameManager.instance.ItemDataList.Count);
                 // Finds the same entry that ranIndex already points to.
-                var itemD = MonoSingleton<DoctorGameManager>.instance.ItemDataList.Find(p => p.itemId ==
-                MonoSingleton<DoctorGameManager>.instance.ItemDataList[ranIndex].itemId);
-                var itemObj = MonoSingleton<GameObjectPool>.instance.CreateObject(ItemPrefab.name, ItemPrefab,
+                var itemD = DoctorGameManager.instance.ItemDataList.Find(p => p.itemId ==
+                DoctorGameManager.instance.ItemDataList[ranIndex].itemId);
+                var itemObj = GameObjectPool.instance.CreateObject(ItemPrefab.name, ItemPrefab,
                     (Vector2)CreatePoint.position, CreatePoint.rotation);
                 itemObj.GetComponent<CureItem>().ItemData = itemD;
                 itemObj.transform.Find("Icon").GetComponent<SpriteRenderer>().sprite = itemD.icon;
@@ -136,7 +136,7 @@ namespace DoctorGame
 
             foreach (var item in createdItemList)
             {
-                MonoSingleton<GameObjectPool>.instance.MyDestory(item);
+                GameObjectPool.instance.MyDestory(item);
             }
             createdItemList.Clear();
             // Clears the choices with the pool, so a new round starts with an empty cup.
@@ -162,7 +162,7 @@ namespace DoctorGame
                 if (item != null)
                 {
                     _pointingItem = item;
-                    var itemPanel = MonoSingleton<DoctorUIManager>.instance.itemNamePanel;
+                    var itemPanel = DoctorUIManager.instance.itemNamePanel;
                     itemPanel.gameObject.SetActive(true);
                     // Mouse coordinates shifted so the screen centre is the origin, which matches
                     // a panel anchored at the centre of the canvas.
@@ -174,7 +174,7 @@ namespace DoctorGame
             else
             {
                 _pointingItem = null;
-                MonoSingleton<DoctorUIManager>.instance.itemNamePanel.gameObject.SetActive(false);
+                DoctorUIManager.instance.itemNamePanel.gameObject.SetActive(false);
             }
         }
 
@@ -185,7 +185,7 @@ namespace DoctorGame
         {
             // Picking is blocked while the view moves, while the cup is full, once the mix is
             // ready, and during shaking.
-            if (MonoSingleton<DoctorGameManager>.instance.isMoving)
+            if (DoctorGameManager.instance.isMoving)
                 return;
             if (_pointingItem == null)
                 return;
@@ -197,14 +197,14 @@ namespace DoctorGame
 
             if (Input.GetKeyDown(KeyCode.Mouse0))
             {
-                MonoSingleton<DoctorGameManager>.instance.PlaySound(sound_PickIce);
+                DoctorGameManager.instance.PlaySound(sound_PickIce);
                 chosenItemList.Add(_pointingItem.ItemData);
                 // The picked object is moved to the cup drop point; the cup's trigger then returns
                 // it to the pool.
-                _pointingItem.transform.position = MonoSingleton<DoctorGameCup>.instance.dropPoint.position;
+                _pointingItem.transform.position = DoctorGameCup.instance.dropPoint.position;
                 // Always true after the Add above, so Shake appears on the first pick.
                 if (chosenItemList.Count > 0)
-                    MonoSingleton<DoctorUIManager>.instance.btn_Shake.gameObject.SetActive(true);
+                    DoctorUIManager.instance.btn_Shake.gameObject.SetActive(true);
             }
         }
         public void StartShake()
@@ -212,9 +212,9 @@ namespace DoctorGame
             if (isShaking)
                 return;
             isShaking = true;
-            MonoSingleton<DoctorUIManager>.instance.btn_Shake.gameObject.SetActive(false);
+            DoctorUIManager.instance.btn_Shake.gameObject.SetActive(false);
 
-            MonoSingleton<DoctorUIManager>.instance.btn_GoToFront.gameObject.SetActive(false);
+            DoctorUIManager.instance.btn_GoToFront.gameObject.SetActive(false);
 
             int ranColorIndex = Random.Range(0, itemBgColors.Count);
             _candyRender.color = itemBgColors[ranColorIndex];
@@ -232,7 +232,7 @@ namespace DoctorGame
             // clears it.
             cureItemReady = true;
             isShaking = false;
-            MonoSingleton<DoctorGameManager>.instance.GoToFront();
+            DoctorGameManager.instance.GoToFront();
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace DoctorGame
         /// </summary>
         public virtual void CheckCureScore()
         {
-            var diseaseData = MonoSingleton<DoctorGameManager>.instance.currentDisease;
+            var diseaseData = DoctorGameManager.instance.currentDisease;
             var cureList = diseaseData.cureObjects;
             float totalCount = 0;
             foreach (var item in cureList)
@@ -254,7 +254,7 @@ namespace DoctorGame
             var leftList = new List<ItemData>(chosenItemList);
             foreach (var item in cureList)
             {
-                var itemD = MonoSingleton<DoctorGameManager>.instance.ItemDataList.Find(p => p.itemId == item.objectId);
+                var itemD = DoctorGameManager.instance.ItemDataList.Find(p => p.itemId == item.objectId);
                 // A disease of type 0 matches by item type, so any item of the needed type counts;
                 // other types need the exact item id.
                 var sameItems = (diseaseData.diseaseType == DiseaseType.ByItemType) ? leftList.FindAll(p => p.itemType == itemD.itemType)
@@ -280,7 +280,7 @@ namespace DoctorGame
             currentScore += thisScore;
             // Receives the match ratio from 0 to 1; an empty cure list makes totalCount 0 and the
             // ratio NaN.
-            MonoSingleton<DoctorGameManager>.instance.PatientReaction(curCount / totalCount);
+            DoctorGameManager.instance.PatientReaction(curCount / totalCount);
         }
 
     }

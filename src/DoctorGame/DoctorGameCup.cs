@@ -17,8 +17,8 @@ namespace DoctorGame
             if (cItem == null)
                 return;
 
-            MonoSingleton<DoctorGameManager>.instance.PlaySound(sound_Ice);
-            MonoSingleton<GameObjectPool>.instance.MyDestory(cItem.gameObject);
+            DoctorGameManager.instance.PlaySound(sound_Ice);
+            GameObjectPool.instance.MyDestory(cItem.gameObject);
         }
     }
 }

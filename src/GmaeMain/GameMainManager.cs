@@ -178,7 +178,7 @@ namespace GmaeMain
                 // beats can fall behind.
                 if (Time.time - startTime + defaultRhythmTime >= songData[currentCreateIndex].PointTime)
                 {
-                    var rhythm = MonoSingleton<GameObjectPool>.instance.CreateObject(rhythmPrefab.name, rhythmPrefab,
+                    var rhythm = GameObjectPool.instance.CreateObject(rhythmPrefab.name, rhythmPrefab,
                         (Vector2)createPoint.position, createPoint.rotation).GetComponent<RhythmController>();
                     rhythm.createTime = Time.time;
                     // Speed is set so the marker covers rhythmMoveDistance in exactly the lead
@@ -201,7 +201,7 @@ namespace GmaeMain
             // Markers go back to the pool after lifeTime seconds, whether or not they were hit.
             if (Time.time - createTime >= lifeTime)
             {
-                MonoSingleton<GameObjectPool>.instance.MyDestory(gameObject);
+                GameObjectPool.instance.MyDestory(gameObject);
                 return;
             }
             // Moves along the local left, so the facing of createPoint sets the direction of
