@@ -259,8 +259,8 @@ public class HospitalTests : SceneTest
     {
         var pool = GameObjectPool.instance;
         var a = pool.CreateObject("Item", cure.ItemPrefab, new Vector3(1, 2, 0), Quaternion.identity);
-        pool.MyDestory(a);
-        pool.MyDestory(a);
+        pool.MyDestroy(a);
+        pool.MyDestroy(a);
         var b = pool.CreateObject("Item", cure.ItemPrefab, new Vector3(3, 4, 0), Quaternion.identity);
         var c = pool.CreateObject("Item", cure.ItemPrefab, new Vector3(3, 4, 0), Quaternion.identity);
         Assert.Same(a, b);

@@ -30,7 +30,7 @@ namespace Common
             return obj;
         }
 
-        public void MyDestory(GameObject obj)
+        public void MyDestroy(GameObject obj)
         {
             obj.SetActive(false);
         }

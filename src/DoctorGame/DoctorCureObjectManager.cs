@@ -136,7 +136,7 @@ namespace DoctorGame
 
             foreach (var item in createdItemList)
             {
-                GameObjectPool.instance.MyDestory(item);
+                GameObjectPool.instance.MyDestroy(item);
             }
             createdItemList.Clear();
             // Clears the choices with the pool, so a new round starts with an empty cup.

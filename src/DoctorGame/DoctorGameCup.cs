@@ -18,7 +18,7 @@ namespace DoctorGame
                 return;
 
             DoctorGameManager.instance.PlaySound(sound_Ice);
-            GameObjectPool.instance.MyDestory(cItem.gameObject);
+            GameObjectPool.instance.MyDestroy(cItem.gameObject);
         }
     }
 }

@@ -215,10 +215,10 @@ namespace DoctorGame
         void CreatePatient()
         {
             //显示病人
-            List<PatientData> coolDonwPatient = new List<PatientData>();
+            List<PatientData> coolDownPatient = new List<PatientData>();
             // Candidates are taken before the decrement, so a patient whose count reaches 0 now is
             // eligible only from the next call.
-            coolDonwPatient = PatientDataList.FindAll(item => item.coolRemain == 0);
+            coolDownPatient = PatientDataList.FindAll(item => item.coolRemain == 0);
             foreach (PatientData item in PatientDataList)
             {
                 if (item.coolRemain > 0)
@@ -228,8 +228,8 @@ namespace DoctorGame
             }
             // Integer Random.Range excludes its upper bound, so index stays inside the list; an
             // empty list fails here.
-            int index = Random.Range(0, coolDonwPatient.Count);
-            currentPatient = coolDonwPatient[index];
+            int index = Random.Range(0, coolDownPatient.Count);
+            currentPatient = coolDownPatient[index];
             render_Patient.sprite = currentPatient.textureObj[0];
             currentPatient.coolRemain = patientCoolDown;
             //随机生成病人病状

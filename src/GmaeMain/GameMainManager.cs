@@ -201,7 +201,7 @@ namespace GmaeMain
             // Markers go back to the pool after lifeTime seconds, whether or not they were hit.
             if (Time.time - createTime >= lifeTime)
             {
-                GameObjectPool.instance.MyDestory(gameObject);
+                GameObjectPool.instance.MyDestroy(gameObject);
                 return;
             }
             // Moves along the local left, so the facing of createPoint sets the direction of
